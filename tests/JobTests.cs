@@ -33,7 +33,7 @@ public class JobTests
     /// <summary>
     /// Runs the steps, each followed by a look, and returns what each step printed.
     /// </summary>
-    public static string[] Play(params string[] steps)
+    static string[] Play(params string[] steps)
     {
         ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"));
         start.RedirectStandardInput = true;
@@ -49,7 +49,7 @@ public class JobTests
     /// <summary>
     /// Stores a save through the game's own sqlClass: rows are a tag, x and y each.
     /// </summary>
-    public static void Save(string name, int score, int level, params object[] rows)
+    static void Save(string name, int score, int level, params object[] rows)
     {
         UnityScript.Lang.Array objects = new UnityScript.Lang.Array();
         for (int i = 0; i < rows.Length; i += 3)
@@ -62,7 +62,7 @@ public class JobTests
         new sqlClass("arkanoid").saveState(new UnityScript.Lang.Array(name, score, level), objects);
     }
 
-    public static object Scalar(string sql, string name)
+    internal static object Scalar(string sql, string name)
     {
         using MySqlConnection connection = new MySqlConnection("Server=localhost;UserID=root;Password=;Database=arkanoid");
         connection.Open();

@@ -63,7 +63,7 @@ public class RuleTests
         Assert.Equal(new Vector3(8, -8, 0), Find("childCylinder").transform.position);
         Assert.Single(GameObject.FindGameObjectsWithTag("leftwall"));
         player.addBalls(ball);
-        Assert.Equal(1, player.getBalls().Count);
+        Assert.Single(player.getBalls());
     }
 
     [Fact]
