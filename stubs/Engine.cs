@@ -91,13 +91,9 @@ namespace UnityEngine
         {
             foreach (string message in new[] { "OnCollisionEnter", "OnCollisionExit" })
             {
-                foreach (MonoBehaviour behaviour in a.components.OfType<MonoBehaviour>().ToArray())
+                foreach ((GameObject self, GameObject other) in new[] { (a, b), (b, a) })
                 {
-                    Call(behaviour, message, new Collision(b));
-                }
-                foreach (MonoBehaviour behaviour in b.components.OfType<MonoBehaviour>().ToArray())
-                {
-                    Call(behaviour, message, new Collision(a));
+                    self.components.OfType<MonoBehaviour>().ToList().ForEach(m => Call(m, message, new Collision(other)));
                 }
             }
         }
