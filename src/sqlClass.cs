@@ -246,7 +246,7 @@ public class sqlClass{
 				//HOLD THE OBJECTS IN SAVE FILES
 				connection = new MySqlConnection(connectionString);
 				connection.Open();
-				string setObjectHolder = "INSERT INTO objectholder(saveId,objectId) VALUES (?save,?object)";
+				string setObjectHolder = "INSERT INTO objectHolder(saveId,objectId) VALUES (?save,?object)";
 				command = new MySqlCommand(setObjectHolder, connection);
 				param = command.Parameters.AddWithValue("?save", saveId);
 				param2 = command.Parameters.AddWithValue("?object", objectId);
@@ -290,7 +290,7 @@ public class sqlClass{
 	public virtual Array loadState(object id){
 		connection = new MySqlConnection(connectionString);
 		connection.Open();
-		string selectSaveObjects = "SELECT objectId FROM objectholder WHERE saveId = ?saveId";
+		string selectSaveObjects = "SELECT objectId FROM objectHolder WHERE saveId = ?saveId";
 		MySqlCommand command = new MySqlCommand(selectSaveObjects, connection);
 		command.Parameters.AddWithValue("?saveId", id);
 		MySqlDataReader dataReader = command.ExecuteReader();
