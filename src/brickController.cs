@@ -21,6 +21,8 @@ public class brickController : MonoBehaviour
 
     public Hashtable speedBall;
 
+    public Boolean broken;
+
     public brickController() :
             base()
     {
@@ -52,7 +54,13 @@ public class brickController : MonoBehaviour
     public virtual void destroyBrick(
             object ballObject)
     {
-        // Destroy takes effect at the end of the frame, so the rest of this method still runs.
+        // Destroy takes effect at the end of the frame, so the rest of this method still runs and
+        // a second hit in the same frame must not break the brick again.
+        if (this.broken)
+        {
+            return;
+        };
+        this.broken = true;
         UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
         this.powerUps(ballObject);
         mainMenuController menu = null;

@@ -91,7 +91,9 @@ public class cylinderController : MonoBehaviour
 			storeState();
 		}
 		if (Input.GetKeyDown(KeyCode.L)) {
-			pauseGame();
+			if (!pause) {
+				pauseGame();
+			}
 			getUserSaves();
 		}
 		if (Input.GetKeyDown(KeyCode.Q)) {
@@ -109,9 +111,9 @@ public class cylinderController : MonoBehaviour
 		if (ballObject != null) {
 			foreach (GameObject ball in ballObject.Keys) {
 				if (ball.transform.position.y < bottomMost) {
-					// Count is read before any ball is removed this frame, so game over fires only
-					// when fewer than two balls exist and this one has fallen below the screen.
-					if (ballObject.Count < 2) {
+					// Balls already marked for removal this frame are taken off the count, so game
+					// over fires when this fallen ball is the last one left.
+					if (ballObject.Count - removeBall.length < 2) {
 						this.sqlClass = new sqlClass("arkanoid");
 						this.sqlClass.storeHighScore(player.getName(), player.getScore());
 						removeBall.Add(ball);
@@ -496,11 +498,12 @@ public class cylinderController : MonoBehaviour
 		if ((otherObject.transform.tag == "ball")) {
 			Rigidbody rigidBody = (Rigidbody) otherObject.gameObject.GetComponent(typeof(Rigidbody));
 			// On leaving the paddle a ball gets a small upward push plus a sideways force equal to
-			// the paddle's x velocity, so paddle motion steers the bounce.
+			// the paddle's x speed, so paddle motion steers the bounce. That speed comes from the
+			// input that Update moves the paddle by, as Translate leaves its Rigidbody at rest.
 			rigidBody.AddForce(Vector3.up * 30);
 			
 			Rigidbody rigidBody2 = (Rigidbody) otherObject.gameObject.GetComponent(typeof(Rigidbody));
-			rigidBody2.AddForce(new Vector3(gameObject.rigidbody.velocity.x, 0, 0));
+			rigidBody2.AddForce(new Vector3(currentSpeed * Input.GetAxis("Horizontal"), 0, 0));
 		}
 	}
 	

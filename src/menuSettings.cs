@@ -104,11 +104,12 @@ public class menuSettings : MonoBehaviour
                 mainMenuController x = null;
                 x = (mainMenuController)(GameObject.FindGameObjectWithTag("menuSetting")).GetComponent(typeof (mainMenuController));
                 Player player = x.player;
-                // Returning after a game prefills the box with the previous player's name,
-                // overwriting any typed text each frame.
+                // Returning after a game prefills the box once with the previous player's name,
+                // so the player can still type another.
                 if (mainMenuController.gameOver == val)
                 {
                     txtName = player.getName();
+                    mainMenuController.gameOver = false;
                 }
 
                 txtName = UnityEngine.GUI.TextField(new Rect((Screen.width/2 - 75), (Screen.height/2 - 15), 150, 30),

@@ -185,9 +185,10 @@ public class JobTests
     [Fact]
     public void LosingTheLastBallStoresTheScoreAndKeepsTheName()
     {
-        Save("Loser", 3, 1, "rubberBrick", 0, 10, "ball", 0, 0);
-        string[] looks = Play(Start("Loser") + LoadSave("1") + "\nwait 5\nclick Play\nwait 0.02");
+        Save("Loser", 3, 1, "rubberBrick", 0, 10, "ball", 0, 0, "ball", 5, 0);
+        string[] looks = Play(Start("Loser") + LoadSave("1") + "\nwait 5\nclick Play\nwait 0.02", "type Other\nwait 0.02\nclick Start\nwait 0.1");
         Assert.Contains("field: Loser\nbutton: Start", looks[0]);
+        Assert.Contains("label: Other\n", looks[1]);
         Assert.Equal(3, Scalar("SELECT score FROM users WHERE username = ?name", "Loser"));
     }
 
@@ -224,13 +225,14 @@ public class JobTests
     public void LListsTheSavesAndRebuildsTheChosenOne()
     {
         Save("Loader", 7, 3, "woodBrick", -4, 10, "woodBrick", 4, 10, "ball", 0, 200);
-        string[] looks = Play(Start("Loader") + "key L\nwait 0.02", "click Level: 3\nwait 0.1", "key L\nwait 0.02\nclick X\nwait 0.1", "wait 0.1");
+        string[] looks = Play(Start("Loader") + "key P\nkey L\nwait 0.02", "click Level: 3\nwait 0.1", "wait 0.1", "key L\nwait 0.02\nclick X\nwait 0.1", "wait 0.1");
         Assert.Contains("label: Load State\nbutton: Level: 3 Score: 7 ", looks[0]);
         Assert.Contains("label: Score: 7\nlabel: Level: 3", looks[1]);
         Assert.Contains("woodBrick: 2", looks[1]);
         Assert.DoesNotContain("rubberBrick", looks[1]);
-        Assert.DoesNotContain("Load State", looks[2]);
-        Assert.NotEqual(BallY(looks[2]), BallY(looks[3]));
+        Assert.NotEqual(BallY(looks[1]), BallY(looks[2]));
+        Assert.DoesNotContain("Load State", looks[3]);
+        Assert.NotEqual(BallY(looks[3]), BallY(looks[4]));
     }
 
     [Fact]
