@@ -135,15 +135,14 @@ public class Player : object
     /// unchanged.
     /// </summary>
     public virtual void holdData(
-            object @object)
+            object rows)
     {
-        Player player = this;
-        object obj = @object;
-        if (!(@object is UnityScript.Lang.Array))
+        object obj = rows;
+        if (!(rows is UnityScript.Lang.Array))
         {
             obj = Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(UnityScript.Lang.Array));
         };
-        player.loadData = (UnityScript.Lang.Array)obj;
+        this.loadData = (UnityScript.Lang.Array)obj;
     }
 
     public virtual UnityScript.Lang.Array getData()
@@ -158,7 +157,7 @@ public class Player : object
     /// example, rows for two wood bricks, one ball and one cylinder return 2.
     /// </summary>
     public virtual Int32 loadLevel(
-            object @object,
+            object rows,
             Rigidbody rubberBrick,
             Rigidbody iceBrick,
             Rigidbody woodBrick,
@@ -170,11 +169,11 @@ public class Player : object
         // Next free slot in childCylinder. Each childCylinder row uses one slot, in row order.
         Int32 index = 0;
         Int32 result = 0;
-        IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(@object);
+        IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(rows);
         while (enumerator.MoveNext())
         {
             object obj = enumerator.Current;
-            object checkOne = Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)1);
+            object checkOne = Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 1);
             // Writes the row back through the enumerator after each read, as the UnityScript
             // runtime does for value updates during iteration. Every branch repeats this after its
             // own reads.
@@ -182,7 +181,7 @@ public class Player : object
             if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(checkOne, "rubberBrick"))
             {
                 result += 1;
-                UnityEngine.Object.Instantiate((UnityEngine.Object)rubberBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString()), (Single)0), Quaternion.identity);
+                UnityEngine.Object.Instantiate(rubberBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString()), 0), Quaternion.identity);
                 UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
             }
             else
@@ -190,7 +189,7 @@ public class Player : object
                 if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(checkOne, "iceBrick"))
                 {
                     result += 1;
-                    UnityEngine.Object.Instantiate((UnityEngine.Object)iceBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString()), (Single)0), Quaternion.identity);
+                    UnityEngine.Object.Instantiate(iceBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString()), 0), Quaternion.identity);
                     UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
                 }
                 else
@@ -198,7 +197,7 @@ public class Player : object
                     if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(checkOne, "woodBrick"))
                     {
                         result += 1;
-                        UnityEngine.Object.Instantiate((UnityEngine.Object)woodBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString()), (Single)0), Quaternion.identity);
+                        UnityEngine.Object.Instantiate(woodBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString()), 0), Quaternion.identity);
                         UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
                     }
                     else
@@ -206,7 +205,7 @@ public class Player : object
                         if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(checkOne, "metalBrick"))
                         {
                             result += 1;
-                            UnityEngine.Object.Instantiate((UnityEngine.Object)metalBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString()), (Single)0), Quaternion.identity);
+                            UnityEngine.Object.Instantiate(metalBrick, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString()), 0), Quaternion.identity);
                             UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
                         }
                         else
@@ -216,7 +215,7 @@ public class Player : object
                                 Rigidbody newBall = null;
                                 // The spawned ball is registered at once so the ball table is
                                 // complete as soon as loading returns.
-                                newBall = (Rigidbody)UnityEngine.Object.Instantiate((UnityEngine.Object)ball, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString()), (Single)0), Quaternion.identity);
+                                newBall = (Rigidbody)UnityEngine.Object.Instantiate(ball, new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString()), 0), Quaternion.identity);
                                 UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
                                 this.addBalls(newBall.gameObject);
                             }
@@ -226,20 +225,15 @@ public class Player : object
                                 // and y are set one after the other, and its z is kept.
                                 if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(checkOne, "cylinder"))
                                 {
-                                    Single posX = UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString());
+                                    Single posX = UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString());
                                     Vector3 positionX = cylinder.gameObject.transform.position;
-                                    Vector3 positionY;
-                                    Single assignedX;
-                                    positionX.x = assignedX = posX;
-                                    Vector3 assignedPositionX;
-                                    cylinder.gameObject.transform.position = assignedPositionX = positionX;
+                                    positionX.x = posX;
+                                    cylinder.gameObject.transform.position = positionX;
                                     UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
-                                    Single posY = UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString());
-                                    positionY = cylinder.gameObject.transform.position;
-                                    Single assignedY;
-                                    positionY.y = assignedY = posY;
-                                    Vector3 assignedPositionY;
-                                    cylinder.gameObject.transform.position = assignedPositionY = positionY;
+                                    Single posY = UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString());
+                                    Vector3 positionY = cylinder.gameObject.transform.position;
+                                    positionY.y = posY;
+                                    cylinder.gameObject.transform.position = positionY;
                                     UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
                                 }
                                 else
@@ -249,7 +243,7 @@ public class Player : object
                                         // The paddle piece lands at z 0. A level with more
                                         // childCylinder rows than the array holds throws once
                                         // index passes its end.
-                                        childCylinder[index].gameObject.transform.position = new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, (object)3).ToString()), (Single)0);
+                                        childCylinder[index].gameObject.transform.position = new Vector3(UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 2).ToString()), UnityScript.Lang.UnityBuiltins.parseFloat(Boo.Lang.Runtime.RuntimeServices.GetSlice(obj, string.Empty, 3).ToString()), 0);
                                         UnityScript.Lang.UnityRuntimeServices.Update(enumerator, obj);
                                         index += 1;
                                     }
