@@ -57,7 +57,7 @@ public class ballController : MonoBehaviour
         // gives a stronger bounce.
         if (otherObject.transform.tag == "cylinder")
         {
-            ((Rigidbody)this.gameObject.GetComponent(typeof(Rigidbody))).AddForce(Vector3.up * (Single)this.currentSpeed);
+            ((Rigidbody)this.gameObject.GetComponent(typeof(Rigidbody))).AddForce(Vector3.up * this.currentSpeed);
         };
         if (otherObject.transform.tag == "ball")
         {

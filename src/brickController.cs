@@ -61,7 +61,7 @@ public class brickController : MonoBehaviour
             return;
         };
         this.broken = true;
-        UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+        UnityEngine.Object.Destroy(this.gameObject);
         this.powerUps(ballObject);
         mainMenuController menu = null;
         menu = (mainMenuController)GameObject.FindGameObjectWithTag("menuSetting").GetComponent(typeof(mainMenuController));
@@ -123,7 +123,7 @@ public class brickController : MonoBehaviour
     public virtual void extraBall()
     {
         Rigidbody newBall = null;
-        newBall = (Rigidbody)UnityEngine.Object.Instantiate((UnityEngine.Object)this.ball, this.gameObject.transform.position, Quaternion.identity);
+        newBall = (Rigidbody)UnityEngine.Object.Instantiate(this.ball, this.gameObject.transform.position, Quaternion.identity);
         mainMenuController menu = null;
         menu = (mainMenuController)GameObject.FindGameObjectWithTag("menuSetting").GetComponent(typeof(mainMenuController));
         Player player = menu.player;
@@ -135,13 +135,12 @@ public class brickController : MonoBehaviour
     {
         cylinderController cylinder = null;
         cylinder = (cylinderController)GameObject.FindGameObjectWithTag("cylinder").GetComponent(typeof(cylinderController));
-        cylinderController target = cylinder;
         object obj = ballObject;
         if (!(ballObject is GameObject))
         {
             obj = Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(GameObject));
         };
-        target.stickTheBall((GameObject)obj);
+        cylinder.stickTheBall((GameObject)obj);
     }
 
     public virtual void speedUpStick()
@@ -173,8 +172,7 @@ public class brickController : MonoBehaviour
         {
             // Picks one of four power-ups with equal chance, 1 to 4, because the upper bound 5 is
             // excluded.
-            Int32 randomType = UnityEngine.Random.Range(1, 5);
-            Int32 generatedType = randomType;
+            Int32 generatedType = UnityEngine.Random.Range(1, 5);
             if (generatedType == 1)
             {
                 this.extraBall();
