@@ -130,15 +130,13 @@ public class cylinderController : MonoBehaviour
 				// e.g. vy = 63 becomes 40, vy = -55 becomes -40. The x and z components are kept.
 				if (ball.rigidbody.velocity.y >= 50 || ball.rigidbody.velocity.y <= -50) {
 					if (ball.rigidbody.velocity.y >= 50) {
-						int y = 40;
 						Vector3 vect = ball.rigidbody.velocity;
-						vect.y = y;
+						vect.y = 40;
 						ball.rigidbody.velocity = vect;
 					}
 					else {
-						int y = -40;
 						Vector3 vect = ball.rigidbody.velocity;
-						vect.y = y;
+						vect.y = -40;
 						ball.rigidbody.velocity = vect;
 					}
 				}
@@ -357,30 +355,25 @@ public class cylinderController : MonoBehaviour
 		
 		currentSpeed =  speed;
 		GameObject lWall = GameObject.FindGameObjectWithTag("leftwall");
-		float y = leftMost;
 		Vector3 lWallTemp = lWall.transform.position;
-		lWallTemp.x = y;
+		lWallTemp.x = leftMost;
 		lWall.transform.position = lWallTemp;
 		
 		GameObject rWall = GameObject.FindGameObjectWithTag("rightwall");
-		float y1 = rightMost;
 		Vector3 rWallTemp = rWall.transform.position;
-		rWallTemp.x = y1;
+		rWallTemp.x = rightMost;
 		rWall.transform.position = rWallTemp;
 		
 		GameObject tWall = GameObject.FindGameObjectWithTag("topwall");
-		float y2 = topMost;
 		Vector3 tWallTemp = tWall.transform.position;
-		tWallTemp.y = y2;
+		tWallTemp.y = topMost;
 		tWall.transform.position = tWallTemp;
 		
 		GameObject[] childCylinder = GameObject.FindGameObjectsWithTag("childCylinder");
 		int i = 0;
-		GameObject[] tempArray = childCylinder;
-		int tempLength = tempArray.Length;
-		for(; (i<tempLength); ++i){
+		for(; (i < childCylinder.Length); ++i){
 			// Keeps only the last child's colour; every child is later restored to this one value.
-			originalColor = tempArray[i].gameObject.renderer.material.color;
+			originalColor = childCylinder[i].gameObject.renderer.material.color;
 		}
 		yield return null;
 	}
@@ -446,10 +439,8 @@ public class cylinderController : MonoBehaviour
 				speed = speed * 2;
 				childCylinder = GameObject.FindGameObjectsWithTag("childCylinder");
 				int i = 0;
-				GameObject[] tempArray = childCylinder;
-				int tempLength = tempArray.Length;
-				for(; (i < tempLength); ++i) {
-					tempArray[i].gameObject.renderer.material.color = Color.red;
+				for(; (i < childCylinder.Length); ++i) {
+					childCylinder[i].gameObject.renderer.material.color = Color.red;
 				}
 				
 				yield return new WaitForSeconds(3);
@@ -459,10 +450,8 @@ public class cylinderController : MonoBehaviour
 				speed = speed / 2;
 				childCylinder = GameObject.FindGameObjectsWithTag("childCylinder");
 				int i = 0;
-				GameObject[] tempArray = childCylinder;
-				int tempLength = tempArray.Length;
-				for(; (i < tempLength); ++i){
-					tempArray[i].gameObject.renderer.material.color = Color.magenta;
+				for(; (i < childCylinder.Length); ++i){
+					childCylinder[i].gameObject.renderer.material.color = Color.magenta;
 				}
 				yield return new WaitForSeconds(3);	
 				slowStick = false;
@@ -471,10 +460,8 @@ public class cylinderController : MonoBehaviour
 				speed = 30;
 				childCylinder = GameObject.FindGameObjectsWithTag("childCylinder");
 				int i = 0;
-				GameObject[] tempArray = childCylinder;
-				int tempLength = tempArray.Length;
-				for(; (i < tempLength); ++i){
-					tempArray[i].gameObject.renderer.material.color = originalColor;
+				for(; (i < childCylinder.Length); ++i){
+					childCylinder[i].gameObject.renderer.material.color = originalColor;
 				}
 				yield return null;
 			}
@@ -488,9 +475,7 @@ public class cylinderController : MonoBehaviour
 		
 		Player player = menu.player;
 		
-		Hashtable ballObject = new Hashtable();
-		ballObject = player.getBalls();
-		return ballObject;
+		return player.getBalls();
 	}
 	
 	public virtual void OnCollisionExit(Collision otherObject)
@@ -501,18 +486,14 @@ public class cylinderController : MonoBehaviour
 			// the paddle's x speed, so paddle motion steers the bounce. That speed comes from the
 			// input that Update moves the paddle by, as Translate leaves its Rigidbody at rest.
 			rigidBody.AddForce(Vector3.up * 30);
-			
-			Rigidbody rigidBody2 = (Rigidbody) otherObject.gameObject.GetComponent(typeof(Rigidbody));
-			rigidBody2.AddForce(new Vector3(currentSpeed * Input.GetAxis("Horizontal"), 0, 0));
+			rigidBody.AddForce(new Vector3(currentSpeed * Input.GetAxis("Horizontal"), 0, 0));
 		}
 	}
 	
 	public virtual void storeState()
 	{
-		Array removeBall = new Array();
-		// Every loaded GameObject, including inactive and asset ones, is passed for saving, not
-		// only balls.
-		removeBall = (Array)Resources.FindObjectsOfTypeAll(typeof(GameObject));
+		// Every loaded GameObject, including inactive and asset ones, is passed for saving.
+		Array objects = Resources.FindObjectsOfTypeAll(typeof(GameObject));
 		
 		mainMenuController menu = null;
 		menu = (mainMenuController)GameObject.FindGameObjectWithTag("menuSetting").GetComponent(typeof(mainMenuController));
@@ -527,7 +508,7 @@ public class cylinderController : MonoBehaviour
 		Array data = new Array(new object[] {name, score, level});
 		
 		this.sqlClass = new sqlClass("arkanoid");
-		this.sqlClass.saveState(data, removeBall);
+		this.sqlClass.saveState(data, objects);
 	}
 	
 	public virtual void getUserSaves()
