@@ -60,9 +60,9 @@ public class menuSettings : MonoBehaviour
     public virtual void loadHighScores()
     {
         count = 0;
-        int x = 120;
-        int y = 250;
-        int j = 120;
+        int nameColumn = 120;
+        int scoreColumn = 250;
+        int top = 120;
         IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(namesList);
         while (enumerator.MoveNext())
         {
@@ -70,13 +70,13 @@ public class menuSettings : MonoBehaviour
             count++;
             UnityRuntimeServices.Invoke(typeof (GUI), "Label", new object[]
             {
-                new Rect(x, j + 40 * count, 100, 100), RuntimeServices.GetSlice(e, string.Empty, new object[] { 0 }), menuStyle
+                new Rect(nameColumn, top + 40 * count, 100, 100), RuntimeServices.GetSlice(e, string.Empty, new object[] { 0 }), menuStyle
             }, typeof (MonoBehaviour));
 
             UnityRuntimeServices.Update(enumerator, e);
             UnityRuntimeServices.Invoke(typeof (GUI), "Label", new object[]
             {
-                new Rect(y, j + 40 * count, 100, 100), RuntimeServices.GetSlice(e, string.Empty, new object[] { 1 }), menuStyle
+                new Rect(scoreColumn, top + 40 * count, 100, 100), RuntimeServices.GetSlice(e, string.Empty, new object[] { 1 }), menuStyle
             }, typeof (MonoBehaviour));
 
             UnityRuntimeServices.Update(enumerator, e);
@@ -85,15 +85,14 @@ public class menuSettings : MonoBehaviour
             if (count >= 10)
             {
                 count = 0;
-                x += 280;
-                y += 380;
+                nameColumn += 280;
+                scoreColumn += 380;
             }
         }
     }
 
     public virtual void OnGUI()
     {
-        bool val = true;
         // Set true after three seconds; until then only the title is drawn.
         if (hideIntroduction)
         {
@@ -101,12 +100,12 @@ public class menuSettings : MonoBehaviour
             UnityEngine.GUI.DrawTexture(new Rect(50, 50, Screen.width - 100, Screen.height - 100),itemTexture);
             if (!hideTexbox)
             {
-                mainMenuController x = null;
-                x = (mainMenuController)(GameObject.FindGameObjectWithTag("menuSetting")).GetComponent(typeof (mainMenuController));
-                Player player = x.player;
+                mainMenuController menu = null;
+                menu = (mainMenuController)(GameObject.FindGameObjectWithTag("menuSetting")).GetComponent(typeof (mainMenuController));
+                Player player = menu.player;
                 // Returning after a game prefills the box once with the previous player's name,
                 // so the player can still type another.
-                if (mainMenuController.gameOver == val)
+                if (mainMenuController.gameOver)
                 {
                     txtName = player.getName();
                     mainMenuController.gameOver = false;
@@ -117,15 +116,13 @@ public class menuSettings : MonoBehaviour
 
                 if (UnityEngine.GUI.Button(new Rect(Screen.width/2 - 50, Screen.height/2 + 65, 100, 100), "Start"))
                 {
-                    mainMenuController z = null;
-                    z = (mainMenuController)(GameObject.FindGameObjectWithTag("menuSetting")).GetComponent(typeof (mainMenuController));
                     // The name is saved before the controller is updated and the level is loaded,
                     // because loading the level leaves this menu.
                     this.sqlClass.addNewPlayer(txtName);
                     hideTexbox = true;
                     hideMenu = true;
                     hidePlayBox = true;
-                    z.playerDetails(txtName);
+                    menu.playerDetails(txtName);
                     Application.LoadLevel(1);
                 }
             }
