@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
 using MySql.Data.Types;
 using Array = UnityScript.Lang.Array;
@@ -148,8 +147,7 @@ public class sqlClass{
 
 			string insertStatement = "INSERT INTO users(username,score) VALUES (?playername,0)";
 			command = new MySqlCommand(insertStatement, connection);
-			MySqlParameter param;
-			param = command.Parameters.AddWithValue("?playername" ,playername);
+			command.Parameters.AddWithValue("?playername" ,playername);
 			command.ExecuteNonQuery();
 			connection.Close();
 			connection.Dispose();
@@ -188,9 +186,8 @@ public class sqlClass{
 			
 			string updateString = "UPDATE users SET score=?playerscore WHERE username=?playername";
 			command = new MySqlCommand(updateString, connection);
-			MySqlParameter param;
-			param = command.Parameters.AddWithValue("?playerscore", score);
-			param = command.Parameters.AddWithValue("?playername", username);
+			command.Parameters.AddWithValue("?playerscore", score);
+			command.Parameters.AddWithValue("?playername", username);
 			command.ExecuteNonQuery();
 			
 			connection.Close();
@@ -212,10 +209,9 @@ public class sqlClass{
 		connection.Open();
 		string insertStateString = "INSERT INTO usersaves(username,score, level, saveTime) VALUES (?playername,?score, ?level, now())";
 		MySqlCommand command = new MySqlCommand(insertStateString, connection);
-		MySqlParameter param;
-		param = command.Parameters.AddWithValue("?playername", ((IList)playerDetails)[0]);
-		param = command.Parameters.AddWithValue("?score", ((IList)playerDetails)[1]);
-		param = command.Parameters.AddWithValue("?level", ((IList)playerDetails)[2]);
+		command.Parameters.AddWithValue("?playername", ((IList)playerDetails)[0]);
+		command.Parameters.AddWithValue("?score", ((IList)playerDetails)[1]);
+		command.Parameters.AddWithValue("?level", ((IList)playerDetails)[2]);
 		command.ExecuteNonQuery();
 		// The save id must be read before closing, as every object link below refers to it.
 		long saveId = command.LastInsertedId;
@@ -234,10 +230,9 @@ public class sqlClass{
 				connection.Open();
 				string insertObjectString = "INSERT INTO object(object,positionX, positionY) VALUES (?object,?x, ?y)";
 				MySqlCommand command2 = new MySqlCommand(insertObjectString, connection);
-				MySqlParameter param2;
-				param2 = command2.Parameters.AddWithValue("?object", gameObjects.transform.tag);
-				param2 = command2.Parameters.AddWithValue("?x", gameObjects.transform.position.x);
-				param2 = command2.Parameters.AddWithValue("?y", gameObjects.transform.position.y);
+				command2.Parameters.AddWithValue("?object", gameObjects.transform.tag);
+				command2.Parameters.AddWithValue("?x", gameObjects.transform.position.x);
+				command2.Parameters.AddWithValue("?y", gameObjects.transform.position.y);
 				command2.ExecuteNonQuery();
 				// Read before closing; the link insert that follows needs this id.
 				long objectId = command2.LastInsertedId;
@@ -248,8 +243,8 @@ public class sqlClass{
 				connection.Open();
 				string setObjectHolder = "INSERT INTO objectHolder(saveId,objectId) VALUES (?save,?object)";
 				command = new MySqlCommand(setObjectHolder, connection);
-				param = command.Parameters.AddWithValue("?save", saveId);
-				param2 = command.Parameters.AddWithValue("?object", objectId);
+				command.Parameters.AddWithValue("?save", saveId);
+				command.Parameters.AddWithValue("?object", objectId);
 				command.ExecuteNonQuery();
 				connection.Close();
 				connection.Dispose();
